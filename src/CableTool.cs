@@ -23,7 +23,7 @@ namespace RobotStudio.UI.Physics {
       this.objAttached.AddValidType(typeof(GraphicComponent));
       this.objAttached.AddDropDownScope(Station.ActiveStation);
       // Only materials flagged for cables are offered.
-      this.comboBoxMaterial.Items.AddRange(PhysicsMaterialLibrary.Materials.Where(m => m.IsCableMaterial));
+      this.comboBoxMaterial.Items.AddRange(PhysicsMaterialLibrary.Materials.Where(m => m.IsCableMaterial).ToArray());
 
       _cpFreehand = new CpFreehandObject(this);
     }

@@ -375,23 +375,32 @@ namespace RobotStudio.UI.Physics
                     }
                 case "PhysicsMaterialManager":
                     {
-                        // An existing manager window is reused, so only one is ever open. Later
-                        // runs just bring it to the front.
-                        Window w = UIEnvironment.Windows["PhysicsMaterialManager"];
-                        if (w == null)
-                        {
-                            // ElementHost lets the WPF material manager control sit inside the
-                            // Windows Forms document window.
-                            w = new DocumentWindow("PhysicsMaterialManager", new ElementHost()
-                            {
-                                Child = new MaterialManagerControl()
-                            }, Resource.PhysicsMaterials);
-                            UIEnvironment.Windows.Add(w);
-                        }
-                        w.ActiveTab = true;
+                        ShowMaterialManager();
                         break;
                     }
             }
+        }
+
+        /// <summary>
+        /// Names WPF types, so it stands in a method of its own: Mono fails a whole method whose
+        /// body names one, whatever branch runs.
+        /// </summary>
+        void ShowMaterialManager()
+        {
+            // An existing manager window is reused, so only one is ever open. Later
+            // runs just bring it to the front.
+            Window w = UIEnvironment.Windows["PhysicsMaterialManager"];
+            if (w == null)
+            {
+                // ElementHost lets the WPF material manager control sit inside the
+                // Windows Forms document window.
+                w = new DocumentWindow("PhysicsMaterialManager", new ElementHost()
+                {
+                    Child = new MaterialManagerControl()
+                }, Resource.PhysicsMaterials);
+                UIEnvironment.Windows.Add(w);
+            }
+            w.ActiveTab = true;
         }
 
         void AdjustCableLength(double delta)

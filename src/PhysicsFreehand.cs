@@ -60,6 +60,15 @@ namespace RobotStudio.UI.Physics
 
         public static bool IsEnabled { get; set; }
 
+        /// <summary>
+        /// Reads the keyboard through WPF, in a method of its own: Mono fails a whole method whose
+        /// body names a WPF type.
+        /// </summary>
+        static bool IsLeftAltDown()
+        {
+            return System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.LeftAlt);
+        }
+
         static void GraphicPicker_GraphicPick(object sender, GraphicPickEventArgs e)
         {
             // Has the freehand feature been disabled?
@@ -89,7 +98,7 @@ namespace RobotStudio.UI.Physics
                     {
                         // Holding Left Alt when the drag starts is passed to ActivateFreehand as
                         // its useTarget flag.
-                        bool useTarget = System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.LeftAlt);
+                        bool useTarget = IsLeftAltDown();
 
                         // Start manipulating
                         if (ApiServices.Physics.ActivateFreehand(gc, e.PickedPosition, useTarget))
