@@ -50,14 +50,15 @@ namespace RobotStudio.UI.Physics
                     pc.SetValue("Damping", sm.Material.Damping);
                     pc.SetValue("PoissonsRatio", sm.Material.PoissonsRatio);
                     pc.SetValue("Restitution", sm.Material.Restitution);
-                    pc.SetValue("YoungsModulus", sm.Material.YoungsModulus);
+                    // The grid shows Young's moduli in MPa, as CreatePropContainer puts them.
+                    pc.SetValue("YoungsModulus", sm.Material.YoungsModulus * 1e-6);
 
                     // Only containers built for a Cable have the cable rows. Part containers
                     // return null here, so the cable fields are skipped for them.
                     if (pc.GetValue("CableDamping") != null)
                     {
                         pc.SetValue("CableDamping", sm.Material.CableDamping);
-                        pc.SetValue("CableYoungsModulus", sm.Material.CableYoungsModulus);
+                        pc.SetValue("CableYoungsModulus", sm.Material.CableYoungsModulus * 1e-6);
                     }
                 }
                 this.propertyGrid.Refresh();
@@ -162,6 +163,10 @@ namespace RobotStudio.UI.Physics
 
             pc.AddProperty("SurfaceRoughness", Resource.Roughness, typeof(double), material.SurfaceRoughness,
                 false, Resource.SurfaceProperties);
+            // No grid rows for these, but Apply reads them back, as it does after a preset.
+            pc.SetValue("SurfaceViscosity", material.SurfaceViscosity);
+            pc.SetValue("SurfaceAdhesion", material.SurfaceAdhesion);
+            pc.SetValue("SurfaceAdhesionOverlap", material.SurfaceAdhesionOverlap);
 
             if (gc is Cable)
             {

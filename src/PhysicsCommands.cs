@@ -419,8 +419,37 @@ namespace RobotStudio.UI.Physics
             }
         }
 
+        /// <summary>
+        /// Asks for the selected part's surface velocity in a small modal dialog. Nothing changes
+        /// if the dialog is cancelled.
+        /// </summary>
         void SetSurfaceVelocity()
         {
+            // The cast holds because the command is enabled only when the single selected object
+            // is a Part.
+            Part part = (Part)ABB.Robotics.RobotStudio.Selection.SelectedObjects.SingleSelectedObject;
+            PositionControl velocity = new PositionControl();
+            velocity.Dock = DockStyle.Top;
+            velocity.LabelText = "Surface Velocity (m/s)";
+            velocity.Name = "velocity";
+            velocity.Value = ApiServices.Physics.GetSurfaceVelocity(part);
+            Button ok = new Button() { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+            Button cancel = new Button() { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom };
+            using (Form dialog = new Form())
+            {
+                dialog.Text = "Surface Velocity";
+                dialog.FormBorderStyle = FormBorderStyle.FixedDialog;
+                dialog.ClientSize = new System.Drawing.Size(260, 110);
+                dialog.Controls.Add(velocity);
+                dialog.Controls.Add(ok);
+                dialog.Controls.Add(cancel);
+                dialog.AcceptButton = ok;
+                dialog.CancelButton = cancel;
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    ApiServices.Physics.SetSurfaceVelocity(part, velocity.Value);
+                }
+            }
         }
 
         void SaveAgxFile()

@@ -20,6 +20,7 @@ namespace RobotStudio.UI.Physics
         public static void Initialize()
         {
             new PhysicsCommands();
+            UIEnvironment.RegisterBrowserFilter(Resource.FilterXml);
 
             Selection.SelectedObjects.ObjectAdded += new SelectionEventHandler(SelectedObjects_ObjectAdded);
             Selection.SelectedObjects.ObjectRemoved += new SelectionEventHandler(SelectedObjects_ObjectRemoved);
@@ -83,8 +84,14 @@ namespace RobotStudio.UI.Physics
             }
         }
 
+        /// <summary>
+        /// A null part is the world, which has nothing to highlight.
+        /// </summary>
         static void HighlightPart(GraphicComponent part, bool hl)
         {
+            if (part == null)
+                return;
+
             // Hilite counter
             int count = 0;
             // A component not yet in the dictionary starts at a count of 0.

@@ -98,7 +98,7 @@ namespace RobotStudio.UI.Physics
             // SimulationPropertiesTool
             // 
             this.AdjustableHeight = true;
-            this.Caption = "Constraint Properties";
+            this.Caption = "Simulation Properties";
             this.Controls.Add(this.propertyGrid);
             this.Name = "SimulationPropertiesTool";
             this.ShowApplyButton = true;
