@@ -62,6 +62,8 @@ namespace RobotStudio.UI.Physics
                     }
                 }
                 this.propertyGrid.Refresh();
+                // The containers now differ from the components, so the preset can be applied.
+                this.EnableApplyButton(true);
             }
         }
 
