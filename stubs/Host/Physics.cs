@@ -390,7 +390,9 @@ namespace RobotStudio.Services.Physics
             _freehandBody = null;
         }
 
+        // The enums give several names to one value, so the file names them itself.
         static readonly string[] MotionControlNames = { "None", "Static", "Kinematic", "Dynamic" };
+        static readonly string[] ConstraintTypeNames = { "Hinge", "Slider", "Cylinder", "Ball", "d6" };
 
         static string Format(Vector3 v) { return string.Format("{0} {1} {2}", v.x, v.y, v.z); }
         static string Format(Matrix4 m) { return string.Join(" ", new[] { m.x, m.y, m.z, m.t }.Select(c => Format(new Vector3(c)))); }
@@ -413,7 +415,7 @@ namespace RobotStudio.Services.Physics
                 foreach (PhysicsConstraint c in station.PhysicsConstraints)
                 {
                     w.WriteLine("constraint \"{0}\" type {1} enabled {2} first \"{3}\" second \"{4}\" frame1 {5} frame2 {6}",
-                        c.Name, c.ConstraintType, c.IsEnabled, c.FirstComponent.Name, c.SecondComponent?.Name ?? "World",
+                        c.Name, ConstraintTypeNames[(int)c.ConstraintType], c.IsEnabled, c.FirstComponent.Name, c.SecondComponent?.Name ?? "World",
                         Format(c.FirstFrame), Format(c.SecondFrame));
                 }
                 foreach (Cable c in station.Descendants().OfType<Cable>())
