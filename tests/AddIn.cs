@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using ABB.Robotics.Math;
 using ABB.Robotics.RobotStudio;
@@ -24,6 +27,41 @@ namespace Tests
     static class AddIn
     {
         static MainWindow _main;
+        static readonly UiThread _uiThread = new UiThread();
+
+        /// <summary>
+        /// The test's thread stands for the UI thread: what is posted to it runs when Finish asks.
+        /// xunit may run tests on different threads, so a Windows Forms context, bound to the
+        /// thread that made it first, would not serve.
+        /// </summary>
+        class UiThread : SynchronizationContext
+        {
+            readonly ConcurrentQueue<Action> _posted = new ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                _posted.Enqueue(() => d(state));
+            }
+
+            public void RunPosted()
+            {
+                Action a;
+                while (_posted.TryDequeue(out a))
+                    a();
+            }
+        }
+
+        /// <summary>
+        /// Runs what the task posts to the UI thread until it ends, ten seconds at most.
+        /// </summary>
+        public static void Finish(Task task)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!task.IsCompleted && clock.Elapsed.TotalSeconds < 10)
+                _uiThread.RunPosted();
+            Assert.True(task.IsCompleted);
+            task.Wait();
+        }
 
         public static Part Table, Box1, Box2;
 
@@ -34,8 +72,7 @@ namespace Tests
         /// </summary>
         public static Station Start()
         {
-            // The test's thread is the UI thread, as Application.Run makes it in the example.
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            SynchronizationContext.SetSynchronizationContext(_uiThread);
             if (_main == null)
             {
                 AddInManager.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Physics.addin.xml"));

@@ -216,12 +216,5 @@ namespace Tests
             Run("PhysicsShowCollisionGeometry");
             Assert.Empty(station.TemporaryGraphics);
         }
-
-        static void Finish(Task task)
-        {
-            while (!task.IsCompleted)
-                Application.DoEvents();
-            task.Wait();
-        }
     }
 }

@@ -547,20 +547,16 @@ namespace ABB.Robotics.RobotStudio.Stations
     {
         readonly List<TemporaryGraphic> _items = new List<TemporaryGraphic>();
 
-        public event EventHandler Changed;
-
         TemporaryGraphic Add(TemporaryGraphic g)
         {
             g.Owner = this;
             _items.Add(g);
-            Changed?.Invoke(this, EventArgs.Empty);
             return g;
         }
 
         internal void Remove(TemporaryGraphic g)
         {
             _items.Remove(g);
-            Changed?.Invoke(this, EventArgs.Empty);
         }
 
         public TemporaryGraphic DrawLine(Vector3 start, Vector3 end, double width, Color color)
