@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -209,6 +210,8 @@ namespace Tests
             Assert.True(State("PhysicsShowCollisionGeometry").Checked);
             TemporaryGraphic hull = station.TemporaryGraphics.Single(g => g.Kind == "Mesh");
             Assert.Same(Box1, hull.AttachedTo);
+            GraphicControl view = GraphicControl.ActiveGraphicControl;
+            view.DrawToBitmap(new Bitmap(view.Width, view.Height), view.ClientRectangle);
 
             Finish(CommandBarButton.FromID("PhysicsCreateCollisionGeometry3").Execute());
             Assert.Equal(3, station.TemporaryGraphics.Single(g => g.Kind == "Mesh").Mesh.Quality);

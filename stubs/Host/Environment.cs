@@ -274,17 +274,17 @@ namespace ABB.Robotics.RobotStudio.Environment
 
     public class ToolWindow : Window
     {
-        readonly Dictionary<string, bool> _tabVisibility = new Dictionary<string, bool>();
-
         public ToolWindow(string id) : base(id)
         {
         }
 
         public bool DefaultTabVisibility { get; set; } = true;
 
+        /// <summary>
+        /// The stand-in's windows are not on ribbon tabs, so there is nothing to show or hide.
+        /// </summary>
         public void SetTabVisibility(string tab, bool visible)
         {
-            _tabVisibility[tab] = visible;
         }
     }
 

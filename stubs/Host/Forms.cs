@@ -418,7 +418,7 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
 
     /// <summary>
     /// The graphics view: the station seen from above, parts as outlines, temporary graphics as
-    /// lines and circles. A click raises a pick; a drag moves the freehand object.
+    /// lines, circles and face outlines. A click raises a pick; a drag moves the freehand object.
     /// </summary>
     public class GraphicControl : Control
     {
@@ -444,8 +444,39 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
 
         static Vector3 World(TemporaryGraphic g, int i)
         {
+            return World(g, g.Points[i]);
+        }
+
+        static Vector3 World(TemporaryGraphic g, Vector3 point)
+        {
             Matrix4 m = g.AttachedTo == null ? g.Matrix : g.AttachedTo.Transform.GlobalMatrix * g.Matrix;
-            return m.MultiplyPoint(g.Points[i]);
+            return m.MultiplyPoint(point);
+        }
+
+        /// <summary>
+        /// The convex outline of the points, in order around it; a face seen edge-on gives a line.
+        /// </summary>
+        static PointF[] Outline(IEnumerable<PointF> points)
+        {
+            List<PointF> sorted = points.Distinct().OrderBy(p => p.X).ThenBy(p => p.Y).ToList();
+            var outline = new List<PointF>();
+            foreach (List<PointF> pass in new[] { sorted, Enumerable.Reverse(sorted).ToList() })
+            {
+                int start = outline.Count;
+                foreach (PointF p in pass)
+                {
+                    while (outline.Count >= start + 2 && Cross(outline[outline.Count - 2], outline[outline.Count - 1], p) <= 0)
+                        outline.RemoveAt(outline.Count - 1);
+                    outline.Add(p);
+                }
+                outline.RemoveAt(outline.Count - 1);
+            }
+            return outline.ToArray();
+        }
+
+        static float Cross(PointF o, PointF a, PointF b)
+        {
+            return (a.X - o.X) * (b.Y - o.Y) - (a.Y - o.Y) * (b.X - o.X);
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -463,6 +494,13 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
             }
             foreach (TemporaryGraphic g in station.TemporaryGraphics)
             {
+                if (g.Kind == "Mesh")
+                {
+                    foreach (Face f in g.Mesh.Bodies.SelectMany(b => b.Faces))
+                        using (var pen = new Pen(f.Material.Color))
+                            e.Graphics.DrawPolygon(pen, Outline(f.Vertices.Select(v => ToScreen(World(g, v)))));
+                    continue;
+                }
                 using (var pen = new Pen(g.Color))
                 {
                     PointF c = ToScreen(World(g, 0));

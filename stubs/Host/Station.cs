@@ -35,7 +35,6 @@ namespace ABB.Robotics.RobotStudio
     public enum LogMessageSeverity
     {
         Information,
-        Warning,
         Error
     }
 
@@ -441,15 +440,13 @@ namespace ABB.Robotics.RobotStudio.Stations
     {
         public List<Vector3> Vertices { get; } = new List<Vector3>();
         public Vector3 Normal { get; set; }
-        public List<Vector3> Normals { get; private set; }
         public Material Material { get; set; }
 
         /// <summary>
-        /// The faces are flat, so every vertex takes the face normal whatever the crease angle.
+        /// The faces are flat and the view draws no shading, so there is nothing to generate.
         /// </summary>
         public void GenerateNormals(double creaseAngle)
         {
-            Normals = Vertices.Select(v => Normal).ToList();
         }
     }
 
@@ -520,7 +517,6 @@ namespace ABB.Robotics.RobotStudio.Stations
         public string Kind;
         public Vector3[] Points;
         public double Radius;
-        public double Length;
         public Color Color;
         public string Text;
         public Matrix4 Matrix = Matrix4.Identity;
@@ -574,7 +570,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         /// </summary>
         public TemporaryGraphic DrawCylinder(Matrix4 matrix, double radius, double length, Color color)
         {
-            return Add(new TemporaryGraphic { Kind = "Cylinder", Points = new[] { Vector3.ZeroVector, new Vector3(0, 0, length) }, Matrix = matrix, Radius = radius, Length = length, Color = color });
+            return Add(new TemporaryGraphic { Kind = "Cylinder", Points = new[] { Vector3.ZeroVector, new Vector3(0, 0, length) }, Matrix = matrix, Radius = radius, Color = color });
         }
 
         public TemporaryGraphic DrawSphere(Vector3 center, double radius, Color color)
