@@ -442,11 +442,6 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
         internal double ToWorldY(int y) { return (Height / 2 - y) / PixelsPerMetre; }
         PointF ToScreen(Vector3 v) { return new PointF((float)(Width / 2 + v.x * PixelsPerMetre), (float)(Height / 2 - v.y * PixelsPerMetre)); }
 
-        static Vector3 World(TemporaryGraphic g, int i)
-        {
-            return World(g, g.Points[i]);
-        }
-
         static Vector3 World(TemporaryGraphic g, Vector3 point)
         {
             Matrix4 m = g.AttachedTo == null ? g.Matrix : g.AttachedTo.Transform.GlobalMatrix * g.Matrix;
@@ -503,14 +498,14 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
                 }
                 using (var pen = new Pen(g.Color))
                 {
-                    PointF c = ToScreen(World(g, 0));
+                    PointF c = ToScreen(World(g, g.Points[0]));
                     float r = (float)(g.Radius * PixelsPerMetre);
                     if (g.Kind == "Sphere")
                         e.Graphics.DrawEllipse(pen, c.X - r, c.Y - r, 2 * r, 2 * r);
                     else if (g.Kind == "Text")
                         e.Graphics.DrawString(g.Text, Font, Brushes.Black, c);
                     else if (g.Points.Length == 2)
-                        e.Graphics.DrawLine(pen, c, ToScreen(World(g, 1)));
+                        e.Graphics.DrawLine(pen, c, ToScreen(World(g, g.Points[1])));
                 }
             }
         }
@@ -529,7 +524,7 @@ namespace ABB.Robotics.RobotStudio.Stations.Forms
             var at = new Vector3(ToWorldX(e.X), ToWorldY(e.Y), 0);
             foreach (TemporaryGraphic g in station.TemporaryGraphics.Where(t => t.Pickable).ToList())
             {
-                Vector3 a = World(g, 0), b = World(g, g.Points.Length - 1), ab = new Vector3(b.x - a.x, b.y - a.y, 0);
+                Vector3 a = World(g, g.Points[0]), b = World(g, g.Points[g.Points.Length - 1]), ab = new Vector3(b.x - a.x, b.y - a.y, 0);
                 double t = ab.SquareLength() == 0 ? 0 : System.Math.Max(0, System.Math.Min(1, new Vector3(at.x - a.x, at.y - a.y, 0).Dot(ab) / ab.SquareLength()));
                 Vector3 near = a + (b - a) * t;
                 if (new Vector3(at.x - near.x, at.y - near.y, 0).Length() <= g.Radius)
