@@ -342,8 +342,10 @@ namespace ABB.Robotics.RobotStudio.Stations
         {
             ApiServices.Physics.OnCollisionGeometryUpdating(this);
             Vector3 size = Size;
-            // Resumes on the caller's (UI) thread, so Updated is raised there.
+            // Resumes on the caller's (UI) thread, so Updated is raised there, and never before the
+            // call returns: Task.Yield posts the rest even when the build has finished already.
             _collisionGeometry = await Task.Run(() => MeshPart.Box(size, quality));
+            await Task.Yield();
             ApiServices.Physics.OnCollisionGeometryUpdated(this);
             return _collisionGeometry;
         }
