@@ -125,16 +125,16 @@ namespace RobotStudio.UI.Physics
 
         /// <summary>
         /// Adds the spring fields under the given category; rot selects angular units (rad, Nm)
-        /// over linear ones (m, N). The property keys are the same for every category, so in the
-        /// cylinder case the second call reuses the keys of the first.
+        /// over linear ones (m, N). Each key starts with the category, so the cylinder's angular
+        /// and linear fields keep apart.
         /// </summary>
         static void AddSpringProperties(DynamicPropertyContainer cont, bool rot, PhysicsSpringParameters spring, string category)
         {
-            cont.AddProperty("SpringEnabled", "Enabled", typeof(bool), spring.Enabled, false, category);
-            cont.AddProperty("SpringPosition", "Desired Position " + (rot ? "(rad)" : "(m)"), typeof(double), spring.Position, false, category);
-            cont.AddProperty("SpringElasticity", "Elasticity " + (rot ? "(??)" : "(??)"), typeof(double), spring.Elasticity, false, category);
-            cont.AddProperty("SpringDamping", "Damping " + (rot ? "(??)" : "(??)"), typeof(double), spring.DampingCoefficient, false, category);
-            cont.AddProperty("SpringMaxForce", rot ? "Max Torque (Nm)" : "Max Force (N)", typeof(double), spring.MaxForce, false, category);
+            cont.AddProperty(category + "Enabled", "Enabled", typeof(bool), spring.Enabled, false, category);
+            cont.AddProperty(category + "Position", "Desired Position " + (rot ? "(rad)" : "(m)"), typeof(double), spring.Position, false, category);
+            cont.AddProperty(category + "Elasticity", "Elasticity " + (rot ? "(??)" : "(??)"), typeof(double), spring.Elasticity, false, category);
+            cont.AddProperty(category + "Damping", "Damping " + (rot ? "(??)" : "(??)"), typeof(double), spring.DampingCoefficient, false, category);
+            cont.AddProperty(category + "MaxForce", rot ? "Max Torque (Nm)" : "Max Force (N)", typeof(double), spring.MaxForce, false, category);
         }
 
         /// <summary>
@@ -143,10 +143,10 @@ namespace RobotStudio.UI.Physics
         /// </summary>
         static void AddLimitProperties(DynamicPropertyContainer cont, bool rot, PhysicsLimitParameters limit, string category)
         {
-            cont.AddProperty("LimitsEnabled", "Enabled", typeof(bool), limit.Enabled, false, category);
-            cont.AddProperty("LimitsMinLimit", "Min Limit " + (rot ? "(rad)" : "(m)"), typeof(double), limit.MinLimit, false, category);
-            cont.AddProperty("LimitsMaxLimit", "Max Limit " + (rot ? "(rad)" : "(m)"), typeof(double), limit.MaxLimit, false, category);
-            cont.AddProperty("LimitsMaxForce", rot ? "Max Torque (Nm)" : "Max Force (N)", typeof(double), limit.MaxForce, false, category);
+            cont.AddProperty(category + "Enabled", "Enabled", typeof(bool), limit.Enabled, false, category);
+            cont.AddProperty(category + "MinLimit", "Min Limit " + (rot ? "(rad)" : "(m)"), typeof(double), limit.MinLimit, false, category);
+            cont.AddProperty(category + "MaxLimit", "Max Limit " + (rot ? "(rad)" : "(m)"), typeof(double), limit.MaxLimit, false, category);
+            cont.AddProperty(category + "MaxForce", rot ? "Max Torque (Nm)" : "Max Force (N)", typeof(double), limit.MaxForce, false, category);
         }
 
         /// <summary>
@@ -154,11 +154,11 @@ namespace RobotStudio.UI.Physics
         /// </summary>
         static void AddMotorProperties(DynamicPropertyContainer cont, bool rot, PhysicsMotorParameters motor, string category)
         {
-            cont.AddProperty("MotorEnabled", "Enabled", typeof(bool), motor.Enabled, false, category);
-            cont.AddProperty("MotorSpeed", "Desired Speed " + (rot ? "(rad/s)" : "(m/s)"), typeof(double), motor.DesiredSpeed, false, category);
-            cont.AddProperty("MotorLockZeroSpeed", "Lock at Zero Speed", typeof(bool), motor.LockedAtZeroSpeed, false, category);
-            cont.AddProperty("MotorMinForce", rot ? "Min Torque (Nm)" : "Min Force (N)", typeof(double), motor.MinForce, false, category);
-            cont.AddProperty("MotorMaxForce", rot ? "Max Torque (Nm)" : "Max Force (N)", typeof(double), motor.MaxForce, false, category);
+            cont.AddProperty(category + "Enabled", "Enabled", typeof(bool), motor.Enabled, false, category);
+            cont.AddProperty(category + "Speed", "Desired Speed " + (rot ? "(rad/s)" : "(m/s)"), typeof(double), motor.DesiredSpeed, false, category);
+            cont.AddProperty(category + "LockZeroSpeed", "Lock at Zero Speed", typeof(bool), motor.LockedAtZeroSpeed, false, category);
+            cont.AddProperty(category + "MinForce", rot ? "Min Torque (Nm)" : "Min Force (N)", typeof(double), motor.MinForce, false, category);
+            cont.AddProperty(category + "MaxForce", rot ? "Max Torque (Nm)" : "Max Force (N)", typeof(double), motor.MaxForce, false, category);
         }
 
 
@@ -175,40 +175,49 @@ namespace RobotStudio.UI.Physics
             c.Name = (string)cont.GetValue("Name");
             c.IsEnabled = (bool)cont.GetValue("Enabled");
 
-            // Motor, limit and spring values are written back only for hinge and slider
-            // constraints, always to parameter index 0.
+            // The elasticity values shown, in the order PopulateGrid takes them from the array.
+            c.SetElasticity(new[] { "ElasticityTransX", "ElasticityTransY", "ElasticityTransZ", "ElasticityRotX", "ElasticityRotY", "ElasticityRotZ" }
+                .Select(key => cont.GetValue(key)).OfType<double>().ToArray());
+
+            // Motor, limit and spring values are written back to parameter index 0 for hinge and
+            // slider constraints; a cylinder's angular ones go to index 0 and its linear ones to 1.
             if (c.ConstraintType == PhysicsConstraintType.Hinge ||
-                c.ConstraintType == PhysicsConstraintType.Slider)
+                c.ConstraintType == PhysicsConstraintType.Slider ||
+                c.ConstraintType == PhysicsConstraintType.Cylinder)
             {
-                //Params
-                PhysicsMotorParameters motor = new PhysicsMotorParameters
+                string[] prefixes = c.ConstraintType == PhysicsConstraintType.Cylinder ? new[] { "Angular ", "Linear " } : new[] { "" };
+                for (int i = 0; i < prefixes.Length; i++)
                 {
-                    Enabled = (bool)cont.GetValue("MotorEnabled"),
-                    LockedAtZeroSpeed = (bool)cont.GetValue("MotorLockZeroSpeed"),
-                    DesiredSpeed = (double)cont.GetValue("MotorSpeed"),
-                    MinForce = (double)cont.GetValue("MotorMinForce"),
-                    MaxForce = (double)cont.GetValue("MotorMaxForce")
-                };
-                c.SetMotorParameters(motor, 0);
+                    //Params
+                    PhysicsMotorParameters motor = new PhysicsMotorParameters
+                    {
+                        Enabled = (bool)cont.GetValue(prefixes[i] + "MotorEnabled"),
+                        LockedAtZeroSpeed = (bool)cont.GetValue(prefixes[i] + "MotorLockZeroSpeed"),
+                        DesiredSpeed = (double)cont.GetValue(prefixes[i] + "MotorSpeed"),
+                        MinForce = (double)cont.GetValue(prefixes[i] + "MotorMinForce"),
+                        MaxForce = (double)cont.GetValue(prefixes[i] + "MotorMaxForce")
+                    };
+                    c.SetMotorParameters(motor, i);
 
-                PhysicsLimitParameters limits = new PhysicsLimitParameters
-                {
-                    Enabled = (bool)cont.GetValue("LimitsEnabled"),
-                    MinLimit = (double)cont.GetValue("LimitsMinLimit"),
-                    MaxLimit = (double)cont.GetValue("LimitsMaxLimit"),
-                    MaxForce = (double)cont.GetValue("LimitsMaxForce")
-                };
-                c.SetLimitParameters(limits, 0);
+                    PhysicsLimitParameters limits = new PhysicsLimitParameters
+                    {
+                        Enabled = (bool)cont.GetValue(prefixes[i] + "LimitsEnabled"),
+                        MinLimit = (double)cont.GetValue(prefixes[i] + "LimitsMinLimit"),
+                        MaxLimit = (double)cont.GetValue(prefixes[i] + "LimitsMaxLimit"),
+                        MaxForce = (double)cont.GetValue(prefixes[i] + "LimitsMaxForce")
+                    };
+                    c.SetLimitParameters(limits, i);
 
-                var spring = new PhysicsSpringParameters
-                {
-                    Enabled = (bool)cont.GetValue("SpringEnabled"),
-                    Position = (double)cont.GetValue("SpringPosition"),
-                    Elasticity = (double)cont.GetValue("SpringElasticity"),
-                    DampingCoefficient = (double)cont.GetValue("SpringDamping"),
-                    MaxForce = (double)cont.GetValue("SpringMaxForce")
-                };
-                c.SetSpringParameters(spring, 0);
+                    var spring = new PhysicsSpringParameters
+                    {
+                        Enabled = (bool)cont.GetValue(prefixes[i] + "SpringEnabled"),
+                        Position = (double)cont.GetValue(prefixes[i] + "SpringPosition"),
+                        Elasticity = (double)cont.GetValue(prefixes[i] + "SpringElasticity"),
+                        DampingCoefficient = (double)cont.GetValue(prefixes[i] + "SpringDamping"),
+                        MaxForce = (double)cont.GetValue(prefixes[i] + "SpringMaxForce")
+                    };
+                    c.SetSpringParameters(spring, i);
+                }
             }
 
             // Apply is disabled again once the values are written.

@@ -128,7 +128,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ConstraintPropertiesShowAndApplyTheHingesValues()
+        public void ConstraintPropertiesShowAndApplyAHingesAndACylindersValues()
         {
             Station station = Start();
             var hinge = new PhysicsConstraint(PhysicsConstraintType.Hinge, Box1, Box2, new Ray(new Vector3(0, 0, 1), new Vector3(0, 0, 1))) { Name = "Hinge" };
@@ -155,6 +155,19 @@ namespace Tests
             Assert.Equal(2.0, hinge.GetLimitParameters(0).MaxLimit);
             Assert.True(hinge.GetSpringParameters(0).Enabled);
             Assert.False(Enabled(Host.ApplyButton));
+
+            var cylinder = new PhysicsConstraint(PhysicsConstraintType.Cylinder, Box1, Box2, new Ray(new Vector3(0, 0, 1), new Vector3(0, 0, 1)));
+            station.PhysicsConstraints.Add(cylinder);
+            Select(cylinder);
+            Run("PhysicsConstraintProperties");
+            Edit("Angular MotorSpeed", 0.5);
+            Edit("Linear MotorSpeed", 0.2);
+            Edit("ElasticityRotY", 7.0);
+            Click(Host.ApplyButton);
+
+            Assert.Equal(0.5, cylinder.GetMotorParameters(0).DesiredSpeed);
+            Assert.Equal(0.2, cylinder.GetMotorParameters(1).DesiredSpeed);
+            Assert.Equal(new[] { 1e10, 1e10, 1e10, 7.0 }, cylinder.GetElasticity());
         }
     }
 }

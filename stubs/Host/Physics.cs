@@ -135,6 +135,7 @@ namespace RobotStudio.API.Internal
         public bool IsEnabled { get; set; }
 
         public double[] GetElasticity() { return (double[])_elasticity.Clone(); }
+        public void SetElasticity(double[] elasticity) { elasticity.CopyTo(_elasticity, 0); }
         public PhysicsMotorParameters GetMotorParameters(int index) { return _motors[index]; }
         public void SetMotorParameters(PhysicsMotorParameters p, int index) { _motors[index] = p; }
         public PhysicsLimitParameters GetLimitParameters(int index) { return _limits[index]; }
