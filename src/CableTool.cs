@@ -146,6 +146,10 @@ namespace RobotStudio.UI.Physics {
     }
 
     private void comboBoxMaterial_SelectedIndexChanged(object sender, EventArgs e) {
+      // Nothing is selected when a cable's material matches no library entry; the modulus stays.
+      if (comboBoxMaterial.SelectedIndex == -1) {
+        return;
+      }
       var mat = (comboBoxMaterial.SelectedItem as PhysicsMaterialLibraryItem).Material;
       // The material stores the modulus in Pa and the box shows MPa, so 2e6 becomes 2.
       numYoungs.Value = mat.CableYoungsModulus * 0.000001;

@@ -44,18 +44,23 @@ namespace RobotStudio.UI.Physics
         #endregion
 
         /// <summary>
-        /// Returns null unless exactly one cable is selected; SingleOrDefault throws if several
-        /// are.
+        /// Returns null unless exactly one cable is selected.
         /// </summary>
-        private Cable SelectedCable { get { return Selection.OfType<Cable>().SingleOrDefault(); } }
+        private Cable SelectedCable { get { return Selection.OfType<Cable>().Count() == 1 ? Selection.OfType<Cable>().Single() : null; } }
 
         /// <summary>
         /// Copies the selected cable's values into the fields. The flag is held while doing so, so
-        /// the change handlers do not treat this as user input.
+        /// the change handlers do not treat this as user input. Without a single selected cable the
+        /// fields stay as they are and CheckInput disables Apply.
         /// </summary>
         private void ModifyCableTool_SelectionChanged(object sender, EventArgs e)
         {
             Cable cable = SelectedCable;
+            if (cable == null)
+            {
+                CheckInput();
+                return;
+            }
             _ = cable.InternalControlPointList;
             var mat = cable.GetPhysicsMaterial();
 
@@ -68,6 +73,8 @@ namespace RobotStudio.UI.Physics
             // The material stores Pa and the field shows MPa, so 2e8 Pa is shown as 200.
             numYoungs.Value = mat.CableYoungsModulus * 1e-6;
             _isUpdating = false;
+            // The fields may not have changed, so their handlers may not have checked the input.
+            CheckInput();
         }
 
         protected override bool ValidateToolControl()
@@ -76,8 +83,9 @@ namespace RobotStudio.UI.Physics
         }
 
         /// <summary>
-        /// The length must be positive, and the radius must lie between 0.001 and 1.5 times the
-        /// current length. For example, a 2 m cable accepts radii up to 3.
+        /// A single cable must be selected, the length must be positive, and the radius must lie
+        /// between 0.001 and 1.5 times the current length. For example, a 2 m cable accepts radii
+        /// up to 3.
         /// </summary>
         protected override void CheckInput()
         {
@@ -87,7 +95,7 @@ namespace RobotStudio.UI.Physics
             {
                 _validInput = false;
             }
-            if (numRadius.Value < 0.001 || numRadius.Value > cable.GetLength() * 1.5)
+            if (cable == null || numRadius.Value < 0.001 || numRadius.Value > cable.GetLength() * 1.5)
             {
                 _validInput = false;
             }

@@ -110,6 +110,13 @@ namespace Tests
             radius.Value = 0.05;
             length.Value = 0;
             Assert.False(Enabled(Host.ApplyButton));
+
+            Select(Box1);
+            Assert.False(Enabled(Host.ApplyButton));
+            Select(cable, AddCable(new Vector3(0, 1, 1), new Vector3(1, 1, 1)));
+            Assert.False(Enabled(Host.ApplyButton));
+            Select(cable);
+            Assert.True(Enabled(Host.ApplyButton));
         }
     }
 }
