@@ -272,9 +272,7 @@ namespace RobotStudio.UI.Physics
                 {
                     _radius = value;
                     _posGfx.Delete();
-                    // The redrawn sphere is drawn with alpha 192, while the constructor and
-                    // Highlight use 128.
-                    _posGfx = Station.ActiveStation.TemporaryGraphics.DrawSphere(_pos, _radius * 1.2, Color.FromArgb(192, _highlight ? Color.Red : Color.Cyan));
+                    _posGfx = Station.ActiveStation.TemporaryGraphics.DrawSphere(_pos, _radius * 1.2, Color.FromArgb(128, _highlight ? Color.Red : Color.Cyan));
                     _posGfx.Pickable = true;
                     // Setting the direction again redraws the line at the new length.
                     Direction = _dir; // Update rendered direction vector
