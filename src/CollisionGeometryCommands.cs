@@ -64,16 +64,15 @@ namespace RobotStudio.UI.Physics
 
         public override void OnExecuteCommand(ExecuteCommandEventArgs e)
         {
-            string id = e.Id;
-            switch (id)
+            switch (e.Id)
             {
                 case "PhysicsCreateCollisionGeometry0":
                 case "PhysicsCreateCollisionGeometry1":
                 case "PhysicsCreateCollisionGeometry2":
                 case "PhysicsCreateCollisionGeometry3":
-                    var cb = CommandBarButton.FromID(e.Id) as CommandBarControl;
+                    var cb = CommandBarButton.FromID(e.Id);
                     // The button's tag holds the quality level passed to the geometry build.
-                    e.CompletionTask = RecreateCreateSelectionCollisionGeometry(int.Parse(cb.Tag as string));
+                    e.CompletionTask = RecreateSelectionCollisionGeometry(int.Parse(cb.Tag as string));
                     break;
                 case "PhysicsCollisionGeometryOriginal":
                     break;
@@ -116,7 +115,7 @@ namespace RobotStudio.UI.Physics
         /// Drops the old geometry of every part under the selection, then rebuilds it at the given
         /// quality, with all parts computed concurrently.
         /// </summary>
-        private async Task RecreateCreateSelectionCollisionGeometry(int quality)
+        private async Task RecreateSelectionCollisionGeometry(int quality)
         {
             List<Task> getCollGeomTasks = new List<Task>();
             foreach (GraphicComponent gc in Selection.SelectedObjects.OfType<GraphicComponent>())

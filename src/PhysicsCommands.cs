@@ -240,8 +240,7 @@ namespace RobotStudio.UI.Physics
 
         public override void OnExecuteCommand(ExecuteCommandEventArgs e)
         {
-            string name = e.Id;
-            switch (name)
+            switch (e.Id)
             {
                 // The tab must be added to the visible contextual tabs before it can be made
                 // active.
