@@ -86,7 +86,7 @@ namespace RobotStudio.UI.Physics
             PhysicsMaterialLibraryItem material = (PhysicsMaterialLibraryItem)e.Tag;
             // Descendants(true) makes a material chosen on a component apply to every part inside
             // it. Cable materials are never put on parts.
-            foreach (Part part in ABB.Robotics.RobotStudio.Selection.SelectedObjects.OfType<GraphicComponent>().SelectMany(gc => gc.Descendants(true)).OfType<Part>())
+            foreach (Part part in Selection.SelectedObjects.OfType<GraphicComponent>().SelectMany(gc => gc.Descendants(true)).OfType<Part>())
             {
                 if (material.IsCableMaterial == false)
                 {
@@ -96,7 +96,7 @@ namespace RobotStudio.UI.Physics
 
             // Only cables selected directly are changed here. Part materials are never put on
             // cables.
-            foreach (Cable cable in ABB.Robotics.RobotStudio.Selection.SelectedObjects.OfType<Cable>())
+            foreach (Cable cable in Selection.SelectedObjects.OfType<Cable>())
             {
                 if (material.IsCableMaterial)
                 {
@@ -109,8 +109,8 @@ namespace RobotStudio.UI.Physics
         {
             // These two queries are lazy, so each Any() and Select below reads the selection
             // again.
-            IEnumerable<Part> parts = ABB.Robotics.RobotStudio.Selection.SelectedObjects.OfType<GraphicComponent>().SelectMany(gc => gc.Descendants(true)).OfType<Part>();
-            IEnumerable<Cable> cables = ABB.Robotics.RobotStudio.Selection.SelectedObjects.OfType<Cable>();
+            IEnumerable<Part> parts = Selection.SelectedObjects.OfType<GraphicComponent>().SelectMany(gc => gc.Descendants(true)).OfType<Part>();
+            IEnumerable<Cable> cables = Selection.SelectedObjects.OfType<Cable>();
             // The material shared by all selected parts and cables, if one matches, becomes the
             // checked entry in the list.
             PhysicsMaterialLibraryItem defaultMaterial = PhysicsMaterialLibrary.FindMatchingMaterial(parts.Select(p => p.GetPhysicsMaterial()).Concat(cables.Select(c => c.GetPhysicsMaterial())).ToArray());
@@ -135,7 +135,7 @@ namespace RobotStudio.UI.Physics
 
             // This is false for an empty selection, so the motion control commands are disabled
             // when nothing is selected.
-            bool partsSelected = ABB.Robotics.RobotStudio.Selection.SelectedObjects.Count > 0 && ABB.Robotics.RobotStudio.Selection.SelectedObjects.All(s => s is GraphicComponent);
+            bool partsSelected = Selection.SelectedObjects.Count > 0 && Selection.SelectedObjects.All(s => s is GraphicComponent);
 
             switch (id)
             {
@@ -158,7 +158,7 @@ namespace RobotStudio.UI.Physics
                 case "PhysicsCableLonger":
                 case "PhysicsCableShorter":
                     {
-                        args.Enabled = ABB.Robotics.RobotStudio.Selection.SelectedObjects.SingleSelectedObject is Cable;
+                        args.Enabled = Selection.SelectedObjects.SingleSelectedObject is Cable;
                         break;
                     }
                 case "PhysicsMotionControlNone":
@@ -176,7 +176,7 @@ namespace RobotStudio.UI.Physics
                         // Static is not offered when any selected object is a mechanism link. None
                         // and Kinematic are still allowed for links.
                         args.Enabled = partsSelected && 
-                            ABB.Robotics.RobotStudio.Selection.SelectedObjects.All(s => !(s is IMechanismLink));
+                            Selection.SelectedObjects.All(s => !(s is IMechanismLink));
                         args.Checked = args.Enabled && HasSelectionMotionControl(PhysicsMotionControl.Static);
                         break;
                     }
@@ -190,24 +190,24 @@ namespace RobotStudio.UI.Physics
                     {
                         // Dynamic is disabled for mechanism links, the same as Static.
                         args.Enabled = partsSelected && 
-                            ABB.Robotics.RobotStudio.Selection.SelectedObjects.All(s => !(s is IMechanismLink));
+                            Selection.SelectedObjects.All(s => !(s is IMechanismLink));
                         args.Checked = args.Enabled && HasSelectionMotionControl(PhysicsMotionControl.Dynamic);
                         break;
                     }
                 case "PhysicsSetSurfaceVelocity":
                     {
-                        args.Enabled = ABB.Robotics.RobotStudio.Selection.SelectedObjects.SingleSelectedObject is Part;
+                        args.Enabled = Selection.SelectedObjects.SingleSelectedObject is Part;
                         break;
                     }
                 case "PhysicsConstraintProperties":
                     {
-                        args.Enabled = ABB.Robotics.RobotStudio.Selection.SelectedObjects.SingleSelectedObject is PhysicsConstraint;
+                        args.Enabled = Selection.SelectedObjects.SingleSelectedObject is PhysicsConstraint;
                         break;
                     }
                 case "PhysicsEditMaterialProperties":
                     {
-                        args.Enabled = ABB.Robotics.RobotStudio.Selection.SelectedObjects.Count > 0 &&
-                            ABB.Robotics.RobotStudio.Selection.SelectedObjects.All(s => s is Part || s is Cable);
+                        args.Enabled = Selection.SelectedObjects.Count > 0 &&
+                            Selection.SelectedObjects.All(s => s is Part || s is Cable);
                         break;
                     }
                 case "PhysicsSimulationProperties":
@@ -235,7 +235,7 @@ namespace RobotStudio.UI.Physics
         {
             // Callers make sure the selection is non-empty and holds only GraphicComponents before
             // calling this, so the cast does not fail.
-            return ABB.Robotics.RobotStudio.Selection.SelectedObjects.Cast<GraphicComponent>().All(gc => gc != null && gc.PhysicsMotionControl == mc);
+            return Selection.SelectedObjects.Cast<GraphicComponent>().All(gc => gc != null && gc.PhysicsMotionControl == mc);
         }
 
         public override void OnExecuteCommand(ExecuteCommandEventArgs e)
@@ -406,7 +406,7 @@ namespace RobotStudio.UI.Physics
         {
             // The cast holds because the longer and shorter commands are enabled only when the
             // single selected object is a Cable.
-            Cable cable = (Cable)ABB.Robotics.RobotStudio.Selection.SelectedObjects.SingleSelectedObject;
+            Cable cable = (Cable)Selection.SelectedObjects.SingleSelectedObject;
             // A false result is reported in the log and the cable is left as it was.
             if(ApiServices.Physics.AdjustCableLength(cable, delta))
             {
@@ -426,7 +426,7 @@ namespace RobotStudio.UI.Physics
         {
             // The cast holds because the command is enabled only when the single selected object
             // is a Part.
-            Part part = (Part)ABB.Robotics.RobotStudio.Selection.SelectedObjects.SingleSelectedObject;
+            Part part = (Part)Selection.SelectedObjects.SingleSelectedObject;
             PositionControl velocity = new PositionControl();
             velocity.Dock = DockStyle.Top;
             velocity.LabelText = "Surface Velocity (m/s)";
@@ -470,7 +470,7 @@ namespace RobotStudio.UI.Physics
             // ToList takes a snapshot of the selection first, so any selection change set off by
             // the property changes cannot break the loop. Objects that are not GraphicComponents
             // are skipped.
-            foreach(GraphicComponent gc in ABB.Robotics.RobotStudio.Selection.SelectedObjects.OfType<GraphicComponent>().ToList())
+            foreach(GraphicComponent gc in Selection.SelectedObjects.OfType<GraphicComponent>().ToList())
             {
                 gc.PhysicsMotionControl = mc;
             }
