@@ -41,7 +41,7 @@ namespace RobotStudio.UI.Physics
             GraphicPicker.GraphicPick += GraphicPicker_GraphicPick;
             comboBoxMaterial.SelectedIndex = 1;
             UpdateNotification();
-            Apply += CableTool_Apply;
+            Apply += CreateCableTool_Apply;
             Clear += CreateCableTool_Clear;
         }
 
@@ -51,9 +51,9 @@ namespace RobotStudio.UI.Physics
         /// </summary>
         private void CreateCableTool_Clear(object sender, System.EventArgs e)
         {
-            foreach (var cp in listBoxCtrlPoints.Items)
+            foreach (CpInfo cp in listBoxCtrlPoints.Items)
             {
-                (cp as CpInfo).ClearGfx();
+                cp.ClearGfx();
             }
             listBoxCtrlPoints.Items.Clear();
             UpdateNotification();
@@ -193,7 +193,7 @@ namespace RobotStudio.UI.Physics
         /// Builds the cable from the list in order, gives it the chosen material and stiffness,
         /// adds it to the station and closes the tool.
         /// </summary>
-        private void CableTool_Apply(object sender, System.EventArgs e)
+        private void CreateCableTool_Apply(object sender, System.EventArgs e)
         {
             List<CableControlPoint> cpList = new List<CableControlPoint>();
             for (int i = 0; i < listBoxCtrlPoints.Items.Count; ++i)
@@ -225,14 +225,11 @@ namespace RobotStudio.UI.Physics
 
             Cable newCable = new Cable(cpList, numMaxSegmentLength.Value);
             newCable.Radius = numRadius.Value;
-            var physOfficialMaterial = comboBoxMaterial.SelectedItem as PhysicsMaterialLibraryItem;
-            var physOfficialMaterialReference = physOfficialMaterial.Material;
+            var material = (comboBoxMaterial.SelectedItem as PhysicsMaterialLibraryItem).Material;
             // The field is in MPa and the material takes Pa, so 200 in the field becomes 2e8.
-            physOfficialMaterialReference.CableYoungsModulus = numYoungs.Value * 1e6;
-            newCable.SetPhysicsMaterial(physOfficialMaterialReference);
-            var namingManager = NamingManager.GetUniqueNameForType(typeof(Cable), Station.ActiveStation);
-            
-            newCable.Name = namingManager; 
+            material.CableYoungsModulus = numYoungs.Value * 1e6;
+            newCable.SetPhysicsMaterial(material);
+            newCable.Name = NamingManager.GetUniqueNameForType(typeof(Cable), Station.ActiveStation);
             Station.ActiveStation.GraphicComponents.Add(newCable);
 
             // Set only after the cable has been added to the station.
