@@ -43,9 +43,8 @@ namespace RobotStudio.UI.Physics
             // The text is refreshed only every 30th time step, starting with the first one.
             if ((counter % 30) == 0)
             {
-                string largestText = ApiServices.Physics.GetStatisticsText();
                 // Converts bare line feeds to CRLF so the multiline TextBox shows separate lines.
-                _textBox.Text = largestText.Replace("\n", "\r\n");
+                _textBox.Text = ApiServices.Physics.GetStatisticsText().Replace("\n", "\r\n");
             }
             ++counter;
         }

@@ -90,9 +90,9 @@ namespace RobotStudio.UI.Physics
         {
             _isPopulating = true;
 
-            var ifaces = this.Selection.OfType<GraphicComponent>();
-            bool parts = ifaces.OfType<Part>().Any();
-            bool cables = ifaces.OfType<Cable>().Any();
+            var selectedComponents = this.Selection.OfType<GraphicComponent>();
+            bool parts = selectedComponents.OfType<Part>().Any();
+            bool cables = selectedComponents.OfType<Cable>().Any();
 
             var propConts = this.Selection.OfType<GraphicComponent>().Select(
                 gc => CreatePropContainer(gc)).Where(
@@ -111,8 +111,8 @@ namespace RobotStudio.UI.Physics
             // materials of all selected components.
             var physMatch = PhysicsMaterialLibrary.FindMatchingMaterial(this.Selection.OfType<GraphicComponent>().Select(
                 gc => GetComponentMaterial(gc)).Where(
-                gc => gc.HasValue).Select(
-                gc => gc.Value).ToArray());
+                mat => mat.HasValue).Select(
+                mat => mat.Value).ToArray());
             if (physMatch != null)
                 comboBoxStandardMaterial.SelectedItem = physMatch;
 
@@ -238,8 +238,7 @@ namespace RobotStudio.UI.Physics
 
         private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            var pm = CommandBarButton.FromID("PhysicsMaterialManager");
-            pm.Execute();
+            CommandBarButton.FromID("PhysicsMaterialManager").Execute();
         }
     }
 }
