@@ -61,7 +61,6 @@ namespace RobotStudio.UI.Physics
                 CheckInput();
                 return;
             }
-            _ = cable.InternalControlPointList;
             var mat = cable.GetPhysicsMaterial();
 
             _isUpdating = true;
