@@ -168,7 +168,7 @@ namespace RobotStudio.UI.Physics {
       this.directionControl.ReadOnly = false;
       this.directionControl.Size = new System.Drawing.Size(152, 33);
       this.directionControl.TabIndex = 4;
-      this.directionControl.ValueChanged += new System.EventHandler(this.directionControl1_ValueChanged);
+      this.directionControl.ValueChanged += new System.EventHandler(this.directionControl_ValueChanged);
       // 
       // checkBoxFixedDir
       // 

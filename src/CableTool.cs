@@ -124,7 +124,7 @@ namespace RobotStudio.UI.Physics {
       CheckInput();
     }
 
-    private void directionControl1_ValueChanged(object sender, System.EventArgs e) {
+    private void directionControl_ValueChanged(object sender, System.EventArgs e) {
       if (_isUpdating) {
         return;
       }
